@@ -1,0 +1,23 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace RaldeVia
+{
+    internal abstract class Option
+    {
+        protected Option() { }
+
+        internal static Regex MakeFormat(bool longForm, string switchName)
+        {
+            string prefix = longForm ? "--" : "-";
+
+            string unescaped = prefix + switchName;
+
+            string optionText = Regex.Escape(unescaped);
+            optionText = optionText.Replace("\\[", "(");
+            optionText = optionText.Replace("]", ")?");
+
+            return new Regex("^" + optionText + "$", RegexOptions.IgnoreCase);
+        }
+    }
+}
