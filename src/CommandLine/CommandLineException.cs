@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 namespace RaldeVia
 {
+    [Serializable]
     public class CommandLineException : Exception, ISerializable
     {
         private string messageExtension;
