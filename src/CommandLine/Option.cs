@@ -6,11 +6,11 @@ namespace RaldeVia
     {
         protected Option() { }
 
-        internal static Regex MakeFormat(bool longForm, string switchName)
+        internal static Regex MakeFormat(bool longForm, string optionName)
         {
             string prefix = longForm ? "--" : "-";
 
-            string unescaped = prefix + switchName;
+            string unescaped = prefix + optionName;
 
             string optionText = Regex.Escape(unescaped);
             optionText = optionText.Replace("\\[", "(");
