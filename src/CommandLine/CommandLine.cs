@@ -20,14 +20,12 @@ namespace RaldeVia
 
         protected CommandLine(string[] commandLineElements, params IOption[] options)
         {
-            int capacity = commandLineElements.Length;
-            this.arguments = new List<string>(capacity);
+            this.arguments = new List<string>(commandLineElements.Length);
 
             this.Validate(options);
 
             this.options = new List<IOption>(options);
-            capacity = this.options.Count;
-            this.optionValues = new Dictionary<IOption, object>(capacity);
+            this.optionValues = new Dictionary<IOption, object>(this.options.Count);
 
             this.Parse(commandLineElements);
         }
